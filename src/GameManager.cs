@@ -1636,8 +1636,8 @@ public class GameManager : MonoBehaviour {
 
     /// <summary>
     /// RolerConfig holds one character per index, '1' for unlocked and '0' for locked, and needs at
-    /// least as many chars as RolerUnlockParam rows. Only rule A writes '1' here; rules B to D only
-    /// raise hasNew. D counts as met when ads are off.
+    /// least as many chars as RolerUnlockParam rows. Every met rule, A to D, writes '1' here and
+    /// raises hasNew. D counts as met when ads are off.
     /// </summary>
     public void CheckRolerUnlock()
     {
@@ -1651,10 +1651,6 @@ public class GameManager : MonoBehaviour {
                 {
                     case "A":
                         _isUnlock = true;
-                        string _tc = GameDataManager.gameParam.RolerConfig;
-                        _tc = _tc.Remove(i, 1);
-                        _tc = _tc.Insert(i, "1");
-                        GameDataManager.gameParam.RolerConfig = _tc;
                         break;
                     //累计吃掉 N 颗糖果
                     case "B":
@@ -1687,6 +1683,10 @@ public class GameManager : MonoBehaviour {
             }
             if (_isUnlock)
             {
+                string _tc = GameDataManager.gameParam.RolerConfig;
+                _tc = _tc.Remove(i, 1);
+                _tc = _tc.Insert(i, "1");
+                GameDataManager.gameParam.RolerConfig = _tc;
                 GameDataManager.gameParam.hasNew = true;
             }
         }

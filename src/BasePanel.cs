@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// A panel under the Canvas, driven by UIManager's stack.
+/// </summary>
+public class BasePanel : MonoBehaviour
+{
+    public virtual void onEnter() {}
+    public virtual void onPause() {}
+    public virtual void onResume() {}
+    public virtual void onExit() {}
+}
