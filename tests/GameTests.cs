@@ -395,4 +395,132 @@ public class GameTests
             Assert.Equal(android, Application.isQuitting);
         }
     }
+
+    [Fact]
+    public void UnlockRules_ENeverAndDWithAdsOff()
+    {
+        Start(save: p => { p.isShowAds = false; p.curSuger = 10000; p.maxDis = 10000; p.RolerConfig = new string('0', 23) + "1"; });
+        Assert.Equal(new string('1', 24), Data.RolerConfig);
+        Game.AllUnlockParam[5] = new string[] { "E" };
+        Data.RolerConfig = "11111011" + new string('1', 16);
+        Data.hasNew = false;
+        Game.CheckRolerUnlock();
+        Assert.Equal("11111011", Data.RolerConfig[..8]);
+        Assert.False(Data.hasNew);
+
+        Start(save: p => p.adsTime = 4);
+        Assert.Equal('0', Data.RolerConfig[5]);
+    }
+
+    [Fact]
+    public void Record_OnlyWhenStrictlyGreater()
+    {
+        Start(GameManager.VersionType.Ios, p => p.maxDis = 1);
+        Play();
+        Hop(Next());
+        Die();
+        Assert.Equal(1, Data.maxDis);
+        Assert.DoesNotContain("GameServer: score Score", Log);
+        Assert.Equal(Color.yellow.ToString(), Over("ScoreText").GetComponent<Text>().color.ToString());
+    }
+
+    [Fact]
+    public void Interstitial_OnlyOffPcOnEvenRunsFromTheFourth()
+    {
+        foreach (GameManager.VersionType store in new GameManager.VersionType[] { GameManager.VersionType.PC, GameManager.VersionType.Google })
+        {
+            Start(store, p => p.resetTime = 2);
+            Play();
+            int shown = 0;
+            for (int run = 0; run < 16; run++)
+            {
+                int before = Count("Ads: interstitial");
+                Die();
+                if (Count("Ads: interstitial") > before)
+                {
+                    Assert.True(Data.resetTime >= 4 && Data.resetTime % 2 == 0);
+                    shown++;
+                }
+                Player.Click("OverPanel", "Click_Play");
+                Player.Wait(1.5f);
+            }
+            Assert.Equal(store != GameManager.VersionType.PC, shown > 0);
+        }
+    }
+
+    [Fact]
+    public void MediaButton_OnlyOffPcAfterMoreThan15StepsWithCandy()
+    {
+        foreach (GameManager.VersionType store in new GameManager.VersionType[] { GameManager.VersionType.PC, GameManager.VersionType.Google })
+        {
+            Start(store);
+            Play();
+            bool shown = false;
+            for (int run = 0; run < 8 && !shown; run++)
+            {
+                Hop(Next(3));
+                for (int i = 0; i < 15; i++)
+                {
+                    Hop(Next());
+                }
+                Die();
+                shown = Over("MediaButton").activeSelf;
+                Player.Click("OverPanel", "Click_Play");
+                Player.Wait(1.5f);
+                Hop(Next(3));
+                Die();
+                Assert.False(Over("MediaButton").activeSelf);
+                Player.Click("OverPanel", "Click_Play");
+                Player.Wait(1.5f);
+            }
+            Assert.Equal(store != GameManager.VersionType.PC, shown);
+        }
+    }
+
+    [Fact]
+    public void PanelStack_PausesAndResumesInOrder()
+    {
+        Start();
+        CanvasGroup cover = GameObject.Find("CoverPanel").GetComponent<CanvasGroup>();
+        UIManager.Instance.pushPanel(UIPanelType.OverPanel);
+        Player.Wait(0.1f);
+        Assert.False(cover.blocksRaycasts);
+        Assert.True(Over("ScoreText").activeInHierarchy);
+        UIManager.Instance.popPanel();
+        Assert.False(Over("ScoreText").activeInHierarchy);
+        Assert.True(cover.blocksRaycasts);
+        Assert.True(cover.gameObject.activeSelf);
+        UIManager.Instance.popPanel();
+        Assert.False(cover.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void Road_LRWTargetsAndTrapsBesideThePath()
+    {
+        Start();
+        Play();
+        MapManager.get.FallTime = 1000;
+        Vector4 p = MapManager.get.GoNextAndGetType("L");
+        Assert.Equal(new Vector3(80, 0, 20).ToString(), ((Vector3)p).ToString());
+        Assert.Equal(Tile(1, 1) < 0 ? 1 : Tile(1, 1), (int)p.w);
+        Assert.Equal(Tile(1, 1) < 0 ? (0, 0) : (1, 1), Cur());
+        p = MapManager.get.GoNextAndGetType("R");
+        Assert.Equal(Tile(1, 1) < 0 ? new Vector3(80, 0, -20).ToString() : new Vector3(100, 0, 0).ToString(), ((Vector3)p).ToString());
+        MapManager.get.GoNextAndGetType("W");
+        MapManager.get.GoNextAndGetType("W");
+        Assert.Equal((0, 0), Cur());
+        p = MapManager.get.GoNextAndGetType("W");
+        Assert.Equal(1, (int)p.w);
+        Assert.Equal(new Vector3(40, 0, 0).ToString(), ((Vector3)p).ToString());
+        // Every step has a standing tile on L or R of the path, and a trap has a plain way beside it.
+        for (int i = 0; i < 40; i++)
+        {
+            (int s, int l) = Cur();
+            int a = Tile(s + 1, l + 1), d = Tile(s + 1, l - 1);
+            Assert.True(a >= 0 || d >= 0);
+            Assert.True(a != 2 || (d >= 0 && d != 2));
+            Assert.True(d != 2 || (a >= 0 && a != 2));
+            MapManager.get.GoNextAndGetType(Next() == "a" ? "L" : "R");
+        }
+    }
 }

@@ -39,7 +39,6 @@ namespace DG.Tweening
 
         public void Pause() { playing = false; }
         public void Play() { playing = true; }
-        public bool IsActive() { return active; }
 
         internal virtual void ReadStart() { }
         // Shows loop number `loop` at time t (0..duration) of that loop.

@@ -52,7 +52,7 @@ public static class Player
 
     public static void Wait(float seconds)
     {
-        for (int i = Mathf.RoundToInt(seconds * 60); i > 0 && !Application.isQuitting; i--)
+        for (int i = (int)Math.Round(seconds * 60); i > 0 && !Application.isQuitting; i--)
         {
             Frame();
         }

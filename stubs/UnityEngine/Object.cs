@@ -21,15 +21,6 @@ namespace UnityEngine
         public override int GetHashCode() => base.GetHashCode();
         internal Object Copy() => (Object)MemberwiseClone();
 
-        public static Object Instantiate(Object original)
-        {
-            if (original is GameObject || original is Component)
-                return Engine.Clone(original as GameObject ?? ((Component)original).gameObject, null, null, null)[original];
-            var copy = original is Material m ? new Material(m) : original.Copy();
-            copy.name = original.name + "(Clone)";
-            return copy;
-        }
-
         public static GameObject Instantiate(GameObject original, Transform parent) =>
             (GameObject)Engine.Clone(original, parent, null, null)[original];
 
@@ -198,8 +189,6 @@ namespace UnityEngine
         static readonly string[] messages = { "Awake", "Start", "Update", "LateUpdate" };
         static readonly Dictionary<Type, MethodInfo[]> methods = new Dictionary<Type, MethodInfo[]>();
 
-        public static IReadOnlyList<GameObject> Roots => roots;
-
         public static void Update()
         {
             var resume = nextFrame;
@@ -221,8 +210,6 @@ namespace UnityEngine
             var kill = pending;
             pending = new List<Object>();
             foreach (var o in kill) Kill(o);
-            Time.frameCount++;
-            Time.time += Time.deltaTime;
         }
 
         public static void Reset()
@@ -235,8 +222,6 @@ namespace UnityEngine
             Input.Clear();
             Application.isQuitting = false;
             RenderTexture.active = null;
-            Time.frameCount = 0;
-            Time.time = 0;
         }
 
         // Awake for every behaviour not yet awoken, depth-first, parent's components before the children's.

@@ -11,8 +11,6 @@ namespace UnityEngine
     {
         public static float deltaTime => 1 / 60f;
         public static float unscaledDeltaTime => 1 / 60f;
-        public static float time { get; internal set; }
-        public static int frameCount { get; internal set; }
     }
 
     public static class Screen
@@ -88,7 +86,4 @@ namespace UnityEngine
         public static string ToJson(object obj) => JsonSerializer.Serialize(obj, obj.GetType(), options);
         public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, options);
     }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute { }
 }
