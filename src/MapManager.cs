@@ -5,7 +5,7 @@ using DG.Tweening;
 /// <summary>
 /// The road: tiles CubeSize apart along +X, each step forward one lane towards +Z (L) or -Z (R).
 /// The path always goes on through L or R; a trap only stands beside the path, so there is always
-/// a way around it. Once the run has started the tiles fall one after another from the start.
+/// a way around it. Once the run has started the tiles fall step after step from the start.
 /// </summary>
 public class MapManager : MonoBehaviour {
 
@@ -18,9 +18,9 @@ public class MapManager : MonoBehaviour {
     public float CubeSize = 20;
     public Vector3 BeginPos = new Vector3(60, 0, 0);
     /// <summary>
-    /// Seconds between two falling tiles.
+    /// Seconds between the falls of two steps of the road.
     /// </summary>
-    public float FallTime = 0.45f;
+    public float FallTime = 0.6f;
     /// <summary>
     /// Tiles skipped by a flight; even, so the landing tile is on the character's lane.
     /// </summary>
@@ -77,17 +77,25 @@ public class MapManager : MonoBehaviour {
         while (_isFall && _fallTime >= FallTime && _fallIndex < _cubes.Count)
         {
             _fallTime -= FallTime;
-            Cube c = _cubes[_fallIndex++];
-            c.isFall = true;
-            GameObject obj = c.obj;
-            obj.transform.DOMoveY(-80, 1.2f).SetEase(Ease.Linear).OnComplete(delegate ()
+            // The tiles of one step fall together.
+            for (int step = _cubes[_fallIndex].step; _fallIndex < _cubes.Count && _cubes[_fallIndex].step == step; _fallIndex++)
             {
-                Destroy(obj);
-            });
-            if (c.index == _curIndex && GameManager.get.IsStart && !GameManager.get.IsFly)
-            {
-                GameManager.get.Drop(1, obj.transform.position);
+                Fall(_cubes[_fallIndex]);
             }
+        }
+    }
+
+    void Fall(Cube c)
+    {
+        c.isFall = true;
+        GameObject obj = c.obj;
+        obj.transform.DOMoveY(-80, 1.2f).SetEase(Ease.Linear).OnComplete(delegate ()
+        {
+            Destroy(obj);
+        });
+        if (c.index == _curIndex && GameManager.get.IsStart && !GameManager.get.IsFly)
+        {
+            GameManager.get.Drop(1, obj.transform.position);
         }
     }
 

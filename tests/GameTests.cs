@@ -197,9 +197,9 @@ public class GameTests
 
         Player.Click("OverPanel", "Click_Play");
         Player.Wait(1.5f);
-        MapManager.get.FallTime = 0.45f;
+        MapManager.get.FallTime = 0.6f;
         Hop(Next());
-        Player.Wait(4);
+        Player.Wait(5);
         Assert.False(Game.IsStart);
         Assert.Contains("[OverPanel] ScoreText=1", Player.Screen());
     }

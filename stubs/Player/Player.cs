@@ -114,7 +114,39 @@ public static class Player
         sb.Append("state ").Append(g.CurState).Append(" start ").Append(g.IsStart).Append(" dis ").Append(d.curDis)
             .Append(" suger ").Append(d.curSuger).Append(" pos ").Append(g.RolerContent.transform.position)
             .Append(" super ").Append(g.IsSuper).Append(" fly ").Append(g.IsFly).Append(" bell ").Append(g.IsBell);
+        if (g.CurState == 1)
+        {
+            float size = MapManager.get.CubeSize;
+            Vector3 p = g.RolerContent.transform.position;
+            sb.Append(" | next L ").Append(TileAt(p + new Vector3(size, 0, size))).Append(" R ").Append(TileAt(p + new Vector3(size, 0, -size)));
+        }
         return sb.ToString();
+    }
+
+    /// <summary>
+    /// The standing tile seen at that place, by its item (Suger, Trap, SP, Big), or hole.
+    /// </summary>
+    static string TileAt(Vector3 p)
+    {
+        Transform map = GameManager.get.MapCountent.transform;
+        float half = MapManager.get.CubeSize / 2;
+        for (int i = 0; i < map.childCount; i++)
+        {
+            Transform c = map.GetChild(i);
+            Vector3 d = c.position - p;
+            if (Math.Abs(d.x) < half && Math.Abs(d.z) < half && c.position.y > -5)
+            {
+                for (int j = 0; j < c.childCount; j++)
+                {
+                    if (c.GetChild(j).gameObject.activeSelf && c.GetChild(j).name != "Tip")
+                    {
+                        return c.GetChild(j).name;
+                    }
+                }
+                return "tile";
+            }
+        }
+        return "hole";
     }
 
     static void Describe(Transform p, StringBuilder sb)
