@@ -9,14 +9,9 @@ public class CoverPanel : BasePanel {
 	CanvasGroup canvasG;
 	bool _isSelect = false;
 
-	void Start(){
-		if (canvasG == null) {
-			canvasG = GetComponent<CanvasGroup> ();
-		}
-	}
-
 	/// <summary>
-	/// The panel may be entered before its first Start, so the CanvasGroup is also fetched here.
+	/// The panel is entered while still inactive, so the CanvasGroup is fetched here; the other
+	/// callbacks only come after it.
 	/// </summary>
 	public override void onEnter () {
 		this.gameObject.SetActive (true);
@@ -32,27 +27,15 @@ public class CoverPanel : BasePanel {
 	}
 
 	public override void onPause () {
-		if (canvasG == null) {
-			return;
-		}
-
 		canvasG.blocksRaycasts = false;
 	}
 
 	public override void onResume () {
-		if (canvasG == null) {
-			return;
-		}
-
 		canvasG.blocksRaycasts = true;
 		canvasG.alpha = 1;
 	}
 
 	public override void onExit () {
-		if (canvasG == null) {
-			return;
-		}
-
 		canvasG.blocksRaycasts = false;
 		canvasG.alpha = 0;
 		this.gameObject.SetActive (false);
