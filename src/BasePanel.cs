@@ -5,8 +5,8 @@ using UnityEngine;
 /// </summary>
 public class BasePanel : MonoBehaviour
 {
-    public virtual void onEnter() {}
+    public virtual void onEnter() { gameObject.SetActive(true); }
     public virtual void onPause() {}
     public virtual void onResume() {}
-    public virtual void onExit() {}
+    public virtual void onExit() { gameObject.SetActive(false); }
 }

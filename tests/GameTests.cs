@@ -15,7 +15,7 @@ using Xunit;
 public class GameTests
 {
     StringWriter _log = new StringWriter();
-    string _dir = Path.Combine(Path.GetTempPath(), "droproad-" + Guid.NewGuid().ToString("N"));
+    string _dir = Path.Combine(Path.GetTempPath(), "roadgame-" + Guid.NewGuid().ToString("N"));
 
     static GameParam Data { get { return GameDataManager.gameParam; } }
     static GameManager Game { get { return GameManager.get; } }
@@ -486,6 +486,13 @@ public class GameTests
         Player.Wait(0.1f);
         Assert.False(cover.blocksRaycasts);
         Assert.True(Over("ScoreText").activeInHierarchy);
+        OverPanel over = GameObject.Find("OverPanel").GetComponent<OverPanel>();
+        over.OnPushPanel("GamePanel");
+        Assert.True(GameManager.@get.GamePanel.activeSelf);
+        Assert.False(over.GetComponent<CanvasGroup>().blocksRaycasts);
+        over.OnClosePanel();
+        Assert.False(GameManager.@get.GamePanel.activeSelf);
+        Assert.True(over.GetComponent<CanvasGroup>().blocksRaycasts);
         UIManager.Instance.popPanel();
         Assert.False(Over("ScoreText").activeInHierarchy);
         Assert.True(cover.blocksRaycasts);

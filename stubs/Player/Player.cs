@@ -284,6 +284,7 @@ public static class Player
 
         gm.GamePanel = Obj("GamePanel", canvas);
         gm.GamePanel.AddComponent<CanvasGroup>();
+        gm.GamePanel.AddComponent<BasePanel>();
         gm.TipPanel = Obj("TipPanel", gm.GamePanel);
         foreach (string joy in new string[] { "Joy_A", "Joy_B", "Joy_C", "Joy_D" })
         {

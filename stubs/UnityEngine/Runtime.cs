@@ -24,14 +24,14 @@ namespace UnityEngine
         static string dataPath;
 
         public static int targetFrameRate { get; set; }
-        public static string identifier => "com.example.droproad";
+        public static string identifier => "com.example.roadgame";
         public static bool isQuitting { get; internal set; }
 
         public static string persistentDataPath
         {
             get
             {
-                dataPath ??= Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".droproad");
+                dataPath ??= Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".roadgame");
                 Directory.CreateDirectory(dataPath);
                 return dataPath;
             }
