@@ -1100,6 +1100,10 @@ public class GameManager : MonoBehaviour {
     void HideTips()
     {
         MapManager.get.HideCubeTip();
+        if (_S != null)
+        {
+            _S.Kill();
+        }
         switch (GameDataManager.gameParam.joystickType)
         {
             case 0:

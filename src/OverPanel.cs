@@ -392,6 +392,7 @@ public class OverPanel : BasePanel {
 		RenderTexture.active = null;
         GameManager.@get.ShotPanel.SetActive(false);
         Object.Destroy(tex);
+        Object.Destroy(rt);
 	}
 
 	/// <summary>
