@@ -15,7 +15,7 @@ public class CoverPanel : BasePanel {
 	/// </summary>
 	public override void onEnter () {
 		this.gameObject.SetActive (true);
-		_isSelect = GameManager.@get.CurState == 3;
+		_isSelect = GameManager.get.CurState == 3;
 		ShowState ();
 
 		if (canvasG == null) {
@@ -54,20 +54,20 @@ public class CoverPanel : BasePanel {
 		if (_isSelect) {
 			playClickSound ();
 			UIManager.Instance.popPanel ();
-			GameManager.@get.SelectPlay ();
-		} else if (GameManager.@get.IsStart) {
+			GameManager.get.SelectPlay ();
+		} else if (GameManager.get.IsStart) {
 			playClickSound ();
 			UIManager.Instance.popPanel ();
-			GameManager.@get.Click_COVER_PLAY ();
+			GameManager.get.Click_COVER_PLAY ();
 		}
 	}
 
 	public void Click_Roles(){
-		if (!GameManager.@get.IsStart) {
+		if (!GameManager.get.IsStart) {
 			return;
 		}
 		playClickSound ();
-		GameManager.@get.ShowSelect ();
+		GameManager.get.ShowSelect ();
 		_isSelect = true;
 		ShowState ();
 	}
@@ -77,7 +77,7 @@ public class CoverPanel : BasePanel {
 			return;
 		}
 		playClickSound ();
-		GameManager.@get.CloseSelect ();
+		GameManager.get.CloseSelect ();
 		_isSelect = false;
 		ShowState ();
 	}
@@ -107,7 +107,7 @@ public class CoverPanel : BasePanel {
 		} while (config [i] != '1' && i != GameDataManager.gameParam.curRoler);
 
 		GameDataManager.gameParam.curRoler = i;
-		GameManager.@get.ChangeRoler ();
+		GameManager.get.ChangeRoler ();
 		GameDataManager.Instance.writeData ();
 	}
 

@@ -142,7 +142,7 @@ public class OverPanel : BasePanel {
 
 		// Runs after the candy total is updated so unlocks see the new amount, and before hasNew
 		// is read for the badge.
-		GameManager.@get.CheckRolerUnlock();
+		GameManager.get.CheckRolerUnlock();
 
 		if (GameDataManager.gameParam.hasNew) {
 			RolerButton_NewMark.SetActive (true);
@@ -179,7 +179,7 @@ public class OverPanel : BasePanel {
 	                }).OnComplete(()=>{
 		                // The bonus candy button needs ads enabled, a non-PC build, more than 15
 		                // steps and a 50% roll (0 to 4 of 0 to 9).
-		                if(GameDataManager.gameParam.isShowAds && GameManager.@get.curVersionType != GameManager.VersionType.PC && GameDataManager.gameParam.curDis > 15 && UnityEngine.Random.Range(0, 10) < 5){
+		                if(GameDataManager.gameParam.isShowAds && GameManager.get.curVersionType != GameManager.VersionType.PC && GameDataManager.gameParam.curDis > 15 && UnityEngine.Random.Range(0, 10) < 5){
 							MediaButton.transform.GetComponent<CanvasGroup>().alpha = 0;
 		                    MediaButton.SetActive(true);
 		                    MediaButton.transform.GetComponent<CanvasGroup>().DOFade(1, 0.3f);
@@ -201,11 +201,11 @@ public class OverPanel : BasePanel {
 
 		// The interstitial needs ads enabled, a non-PC build, an even resetTime of at least 4 and
 		// a 30% roll (0 to 2 of 0 to 9).
-		if (GameDataManager.gameParam.isShowAds && GameDataManager.gameParam.resetTime >= 3 && GameDataManager.gameParam.resetTime % 2 == 0 && GameManager.@get.curVersionType != GameManager.VersionType.PC && UnityEngine.Random.Range(0, 10) <= 2) {
+		if (GameDataManager.gameParam.isShowAds && GameDataManager.gameParam.resetTime >= 3 && GameDataManager.gameParam.resetTime % 2 == 0 && GameManager.get.curVersionType != GameManager.VersionType.PC && UnityEngine.Random.Range(0, 10) <= 2) {
 			AdServerManager.Instance.ShowAd_Normal ();
 		}
 
-		GameManager.@get.CheckAchievements ();
+		GameManager.get.CheckAchievements ();
 	}
 
 	void Clicked_Change(string type){
@@ -223,11 +223,11 @@ public class OverPanel : BasePanel {
         GetComponent<CanvasGroup>().DOFade(0, 0.5f).OnComplete(()=>{
 			if(type != null){
 				if(type == "play"){
-					GameManager.@get.Restart();
+					GameManager.get.Restart();
 				}else if(type == "cover"){
-					MapManager.@get.ReturnCover();
+					MapManager.get.ReturnCover();
 				}else if(type == "select"){
-					MapManager.@get.ReturnSelect();
+					MapManager.get.ReturnSelect();
 				}
 			}
 
@@ -276,7 +276,7 @@ public class OverPanel : BasePanel {
 	public void Click_RankButton(){
 		playClickSound ();
 
-		switch (GameManager.@get.curVersionType) {
+		switch (GameManager.get.curVersionType) {
 		case GameManager.VersionType.Ios:
             if (Singleton_Normal<GameServerManager>.Instance.IsWorking) {
 				Singleton_Normal<GameServerManager>.Instance.ShowAllLeaderBoards();
@@ -311,7 +311,7 @@ public class OverPanel : BasePanel {
 	public void Click_StarButton(){
 		playClickSound ();
 		
-		switch (GameManager.@get.curVersionType) {
+		switch (GameManager.get.curVersionType) {
 		case GameManager.VersionType.Ios:
 			MUtilsox.Instance.OpenStoreURL ("YOUR_APP_STORE_ID");
 			break;
@@ -340,16 +340,16 @@ public class OverPanel : BasePanel {
 		// Waits for end of frame so the capture reads a finished frame.
 		yield return new WaitForEndOfFrame ();
 		
-		GameManager.@get.ShotPanel.SetActive (true);
+		GameManager.get.ShotPanel.SetActive (true);
 
-        GameManager.@get.ShotPanel.transform.Find("Text").GetComponent<Text>().text = GameDataManager.gameParam.curDis.ToString();
+        GameManager.get.ShotPanel.transform.Find("Text").GetComponent<Text>().text = GameDataManager.gameParam.curDis.ToString();
         // Both indexes come from shared state and must fall inside the sprite arrays set in the
         // inspector.
-        GameManager.@get.ShotPanel.transform.Find("ShowRoler").GetComponent<Image>().sprite = ShowRolerArr[GameDataManager.gameParam.curRoler];
-        GameManager.@get.ShotPanel.transform.Find("ShowCube").GetComponent<Image>().sprite = ShowCubeArr[MapManager.@get.BgIndex];
+        GameManager.get.ShotPanel.transform.Find("ShowRoler").GetComponent<Image>().sprite = ShowRolerArr[GameDataManager.gameParam.curRoler];
+        GameManager.get.ShotPanel.transform.Find("ShowCube").GetComponent<Image>().sprite = ShowCubeArr[MapManager.get.BgIndex];
 
         string shareStr = "OMG! I jumped " + GameDataManager.gameParam.curDis + " Steps in #DropRoad. \n";
-		switch (GameManager.@get.curVersionType) {
+		switch (GameManager.get.curVersionType) {
 		case GameManager.VersionType.Ios:
 			shareStr += "https://itunes.apple.com/app/drop-road/idYOUR_APP_STORE_ID";
 			break;
@@ -372,10 +372,10 @@ public class OverPanel : BasePanel {
 		// Both cameras draw into one RenderTexture, background first, so the second camera's image
 		// lies over the first.
 		RenderTexture rt = new RenderTexture(Screen.width, Screen.height, 0);
-        GameManager.@get.BGCamera.targetTexture = rt;
-        GameManager.@get.BGCamera.Render();
-        GameManager.@get.SCamera.targetTexture = rt;
-        GameManager.@get.SCamera.Render();
+        GameManager.get.BGCamera.targetTexture = rt;
+        GameManager.get.BGCamera.Render();
+        GameManager.get.SCamera.targetTexture = rt;
+        GameManager.get.SCamera.Render();
         RenderTexture.active = rt;  
         Texture2D tex = new Texture2D(width, height, TextureFormat.RGB24, false);  
         // Reads a 512x512 square from the centre of the screen; it assumes the screen is at least
@@ -387,10 +387,10 @@ public class OverPanel : BasePanel {
 		
 		// The cameras and the active render target are reset so normal rendering to the screen
 		// resumes.
-		GameManager.@get.SCamera.targetTexture = null;
-        GameManager.@get.BGCamera.targetTexture = null;
+		GameManager.get.SCamera.targetTexture = null;
+        GameManager.get.BGCamera.targetTexture = null;
 		RenderTexture.active = null;
-        GameManager.@get.ShotPanel.SetActive(false);
+        GameManager.get.ShotPanel.SetActive(false);
         Object.Destroy(tex);
         Object.Destroy(rt);
 	}
@@ -414,7 +414,7 @@ public class OverPanel : BasePanel {
             GameDataManager.gameParam.curSuger += GameDataManager.gameParam.addSuger;
             GameDataManager.gameParam.adsTime++;
 
-			GameManager.@get.CheckRolerUnlock();
+			GameManager.get.CheckRolerUnlock();
 
 			// The badge is only switched on here, never off, so a badge already shown stays.
 			if (GameDataManager.gameParam.hasNew) {

@@ -488,10 +488,10 @@ public class GameTests
         Assert.True(Over("ScoreText").activeInHierarchy);
         OverPanel over = GameObject.Find("OverPanel").GetComponent<OverPanel>();
         over.OnPushPanel("GamePanel");
-        Assert.True(GameManager.@get.GamePanel.activeSelf);
+        Assert.True(GameManager.get.GamePanel.activeSelf);
         Assert.False(over.GetComponent<CanvasGroup>().blocksRaycasts);
         over.OnClosePanel();
-        Assert.False(GameManager.@get.GamePanel.activeSelf);
+        Assert.False(GameManager.get.GamePanel.activeSelf);
         Assert.True(over.GetComponent<CanvasGroup>().blocksRaycasts);
         UIManager.Instance.popPanel();
         Assert.False(Over("ScoreText").activeInHierarchy);
