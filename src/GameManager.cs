@@ -648,7 +648,7 @@ public class GameManager : MonoBehaviour {
         _isBell = false;
         _isSantaCome = false;
 
-        DG.Tweening.DOTween.KillAll();
+        DOTween.KillAll();
         ROLE_SP.SetActive(false);
         LMain.transform.rotation = Quaternion.Euler(new Vector3(45, -36, 0));
 
@@ -711,7 +711,7 @@ public class GameManager : MonoBehaviour {
         MCamera.DOOrthoSize(72, JumpSpeed * 2);
         MCamera.transform.position = CaramInitPos;
         MCamera.transform.DOMoveY(20, JumpSpeed * 2);
-        _tempRolerMaterial.DOFade(1,JumpSpeed*1);
+        _tempRolerMaterial.DOFade(1,JumpSpeed);
         // The character is dropped from 300 units above the start tile. The squash tweens begin at
         // 1.95 * JumpSpeed, just before the 2 * JumpSpeed landing.
         Vector3 T = RolerContent.transform.position;
@@ -1611,7 +1611,7 @@ public class GameManager : MonoBehaviour {
     /// </summary>
     public void GetGift()
     {
-        GameObject gb = Instantiate(this.GiftBox_Pref, transform);
+        GameObject gb = Instantiate(GiftBox_Pref, transform);
         gb.transform.DOScaleY(0.8f, 0.15f).SetDelay(0.8f);
         gb.transform.DOScaleX(1.2f, 0.16f).SetDelay(0.8f);
         gb.transform.DOScaleZ(1.2f, 0.16f).SetDelay(0.8f);
@@ -1624,10 +1624,7 @@ public class GameManager : MonoBehaviour {
               }
 
               gb.transform.DOScale(1, 0.19f).SetDelay(0.15f);
-              gb.transform.DOScale(0.8f, 0.15f).SetDelay(0.7f).OnComplete(delegate ()
-              {
-
-              });
+              gb.transform.DOScale(0.8f, 0.15f).SetDelay(0.7f);
               gb.transform.DOScale(1.15f, 0.15f).SetDelay(0.9f);
               gb.transform.DOShakePosition(0.5f, 0.4f, 10, 90, false, true).SetDelay(0.5f).OnComplete(delegate ()
               {
@@ -1651,7 +1648,7 @@ public class GameManager : MonoBehaviour {
             _isUnlock = false;
             if (GameDataManager.gameParam.RolerConfig[i] == '0')
             {
-                switch (this.AllUnlockParam[i][0])
+                switch (AllUnlockParam[i][0])
                 {
                     case "A":
                         _isUnlock = true;

@@ -319,8 +319,7 @@ public class OverPanel : BasePanel {
 			MUtilsox.Instance.OpenStoreURL (Application.identifier);
 			break;
 		case GameManager.VersionType.Taptap:
-			string url = string.Format("https://www.taptap.com/app/{0}", "YOUR_TAPTAP_APP_ID");
-			Application.OpenURL(url);
+			Application.OpenURL(string.Format("https://www.taptap.com/app/{0}", "YOUR_TAPTAP_APP_ID"));
 			break;
 		case GameManager.VersionType.Amazon:
 			Application.OpenURL ("https://studio.example/");
@@ -360,10 +359,10 @@ public class OverPanel : BasePanel {
 			shareStr += string.Format("https://www.taptap.com/app/{0}", "YOUR_TAPTAP_APP_ID");
 			break;
 		case GameManager.VersionType.PC:
-			shareStr += string.Format("https://studio.example/");
+			shareStr += "https://studio.example/";
 			break;
 		case GameManager.VersionType.Amazon:
-			shareStr += string.Format("https://studio.example/");
+			shareStr += "https://studio.example/";
 			break;
 		}
 		
@@ -435,8 +434,6 @@ public class OverPanel : BasePanel {
 					DOTween.To (()=> _addSuger, x=> _addSuger = x, GameDataManager.gameParam.curSuger, 0.2f + PlusText.text.Length * 0.2f).SetUpdate(true)
 					.OnUpdate(()=>{
 						SugerText.text = _addSuger.ToString();
-					}).OnComplete(()=>{
-
 					});
 				});
 			}
