@@ -677,7 +677,7 @@ public class GameManager : MonoBehaviour {
 
         RolerContent.transform.localScale = Vector3.one;
         RolerContent.transform.position = MapManager.get.InitAndGetBeginPos();
-        RolerContent.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, 0));
+        RolerContent.transform.localRotation = Quaternion.identity;
         if (_curRoler)
         {
             Destroy(_curRoler);
@@ -1333,7 +1333,7 @@ public class GameManager : MonoBehaviour {
                                AudioController.Instance.SoundPlay("VFX_Item", 0.8f, 1, 0.1f);
 
                            }
-                           _curRoler.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, 0));
+                           _curRoler.transform.localRotation = Quaternion.identity;
                            MapManager.get.SPEffect(targetIndex, RolerContent.transform);
                        });
                     _eatSp_s1.OnComplete(delegate ()
@@ -1395,10 +1395,10 @@ public class GameManager : MonoBehaviour {
         switch (RLW)
         {
             case "R":
-                _curRoler.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, 0));
+                _curRoler.transform.localRotation = Quaternion.identity;
                 break;
             case "L":
-                _curRoler.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, 0));
+                _curRoler.transform.localRotation = Quaternion.identity;
                 break;
             case "W":
                 // W hops face the other way.
