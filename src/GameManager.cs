@@ -286,7 +286,7 @@ public class GameManager : MonoBehaviour {
             MCamera.transform.rotation=Quaternion.Euler(new Vector3(0,60,0));
 
             MCamera.orthographicSize = 51.5f;
-            // The two moves overlap in time: the 2 s drop runs first, and the 1.5 s move starts at
+            // The two moves do not overlap: the 2 s drop runs first, and the 1.5 s move starts at
             // 3 s, after the first has finished.
             MCamera.transform.DOMove(new Vector3(64, 51.8f, 0), 2).SetEase(Ease.OutSine);
             MCamera.transform.DOMove(new Vector3(64, 20, 0), 1.5f).SetDelay(3);
@@ -426,7 +426,7 @@ public class GameManager : MonoBehaviour {
                         switch (GameDataManager.gameParam.joystickType)
                         {
                             case 0:
-                                // Screen thirds: the right quarter jumps R, the left quarter jumps
+                                // By screen position: the right quarter jumps R, the left quarter jumps
                                 // L, and the middle half jumps W. Only joystick type 0 is read
                                 // here; the other types reach JumpTo through ButtonJump.
                                 if (Input.mousePosition.x >= Screen.width * 0.75f)
